@@ -1,0 +1,127 @@
+using System;
+using System.Data;
+using System.Threading.Tasks;
+using SQX.DataModel;
+using Microsoft.AnalysisServices.AdomdClient;
+
+namespace SQX.ViewModel
+{
+    public class MDXQuery:Query
+    {
+        private AdomdConnection connection;
+
+        public MDXQuery(String Header, String Text, AdomdConnection Connection)
+            :base(Header, Text)
+        {
+            this.connection = Connection;
+        }
+
+
+        /// <summary>
+        /// The task is created cold and started only after the continuation is attached, so the
+        /// continuation cannot miss completion.
+        /// </summary>
+        public Task<DataTable> RunQueryAsync()
+        {
+            Task<DataTable> retask = new Task<DataTable>(this.RunQuery);
+            // The continuation disposes the task once it finishes, so callers should read Result
+            // right after completion.
+            retask.ContinueWith(TaskKiller);
+            retask.Start();
+            return retask;
+        }
+
+        private void TaskKiller(Task t)
+        {
+            t.Dispose();
+        }
+
+        /// <summary>
+        /// Row headers become leading columns, one per non-All level above each member, followed by
+        /// one column per member of the first column position.
+        /// </summary>
+        private DataTable RunQuery()
+        {
+            DataTable result = new DataTable();
+            Microsoft.AnalysisServices.AdomdClient.AdomdCommand com = new Microsoft.AnalysisServices.AdomdClient.AdomdCommand(this.Text, this.connection);
+            Microsoft.AnalysisServices.AdomdClient.CellSet cell = com.ExecuteCellSet();
+
+            Microsoft.AnalysisServices.AdomdClient.Position pos;
+            Microsoft.AnalysisServices.AdomdClient.Member mem;
+            DataRow row;
+            Microsoft.AnalysisServices.AdomdClient.Member rowMem;
+            int i;
+            int j;
+
+            //para as linhas
+            if (cell.Axes[1].Positions.Count > 0)
+            {
+                pos = cell.Axes[1].Positions[0];
+                foreach (Microsoft.AnalysisServices.AdomdClient.Member m in pos.Members)
+                {
+                    // Walking up through Parent adds one column per ancestor level, so a member
+                    // two levels below the root adds two columns.
+                    for (mem = m; mem.Parent != null; mem = mem.Parent)
+                    {
+                        // The "(All)" level is skipped, so it gets no column.
+                        if(mem.ParentLevel.Caption!="(All)")
+                        result.Columns.Add(mem.ParentLevel.Caption);
+                    }
+                }
+
+                foreach (Microsoft.AnalysisServices.AdomdClient.Tuple tu in cell.Axes[1].Set.Tuples)
+                {
+                    foreach (Microsoft.AnalysisServices.AdomdClient.Member m in tu.Members)
+                    {
+                        // Each member of a row tuple starts its own row, so a tuple with two
+                        // members yields two rows.
+                        row = result.NewRow();
+
+                        for (rowMem = m, i=0; rowMem.Parent != null; rowMem = rowMem.Parent , i++)
+                        {
+                            // Captions are written from the member upward, so column 0 holds the
+                            // deepest level.
+                            row[i] = rowMem.Caption;
+                        }
+                        result.Rows.Add(row);
+                    }
+                }
+            }
+
+            //para as colunas
+            if (cell.Axes[0].Positions.Count > 0)
+            {
+                pos = cell.Axes[0].Positions[0];
+                foreach (Microsoft.AnalysisServices.AdomdClient.Member m in pos.Members)
+                {
+                    result.Columns.Add(m.Caption);
+                }
+
+                i = 0;
+                foreach (Microsoft.AnalysisServices.AdomdClient.Tuple tu in cell.Axes[0].Set.Tuples)
+                {
+                    foreach (Microsoft.AnalysisServices.AdomdClient.Member m in tu.Members)
+                    {
+                        // Column tuples are matched to rows by running index i, which must stay
+                        // below the row count built above.
+                        row = result.Rows[i];
+
+                        for (rowMem = m, j = 0; rowMem.Parent != null; rowMem = rowMem.Parent, j++)
+                        {
+                            // Writes start again at column 0, over the row header captions already
+                            // stored there.
+                            row[j] = rowMem.Caption;
+                        }
+                        i++;
+                    }
+                }
+            }
+
+            return result;
+        }
+
+
+
+
+    }
+}
