@@ -208,5 +208,11 @@ namespace SQX.ViewModel
                 return;
             }
         }
+
+        public override void Dispose()
+        {
+            con.Close();
+            base.Dispose();
+        }
     }
 }

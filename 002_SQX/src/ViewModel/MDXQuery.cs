@@ -9,6 +9,7 @@ namespace SQX.ViewModel
     public class MDXQuery:Query
     {
         private AdomdConnection connection;
+        private AdomdCommand com;
 
         public MDXQuery(String Header, String Text, AdomdConnection Connection)
             :base(Header, Text)
@@ -17,11 +18,21 @@ namespace SQX.ViewModel
         }
 
 
+        public override Service.SourceType QueryType
+        {
+            get { return Service.SourceType.SourceOLAP; }
+        }
+
+        public override string SaveFileExtension
+        {
+            get { return "*.mdx"; }
+        }
+
         /// <summary>
         /// The task is created cold and started only after the continuation is attached, so the
         /// continuation cannot miss completion.
         /// </summary>
-        public Task<DataTable> RunQueryAsync()
+        public override Task<DataTable> RunQueryAsync()
         {
             Task<DataTable> retask = new Task<DataTable>(this.RunQuery);
             // The continuation disposes the task once it finishes, so callers should read Result
@@ -36,6 +47,12 @@ namespace SQX.ViewModel
             t.Dispose();
         }
 
+        public override void StopQuery()
+        {
+            if (com != null)
+                com.Cancel();
+        }
+
         /// <summary>
         /// Row headers become leading columns, one per non-All level above each member, followed by
         /// one column per member of the first column position.
@@ -43,7 +60,7 @@ namespace SQX.ViewModel
         private DataTable RunQuery()
         {
             DataTable result = new DataTable();
-            Microsoft.AnalysisServices.AdomdClient.AdomdCommand com = new Microsoft.AnalysisServices.AdomdClient.AdomdCommand(this.Text, this.connection);
+            com = new Microsoft.AnalysisServices.AdomdClient.AdomdCommand(this.Text, this.connection);
             Microsoft.AnalysisServices.AdomdClient.CellSet cell = com.ExecuteCellSet();
 
             Microsoft.AnalysisServices.AdomdClient.Position pos;

@@ -1,4 +1,6 @@
 using System.Collections.ObjectModel;
+using System.Data.SqlClient;
+using Microsoft.AnalysisServices.AdomdClient;
 using SQX.DataModel;
 
 namespace SQX.ViewModel
@@ -44,12 +46,12 @@ namespace SQX.ViewModel
             switch (QueryType)
             {
                 case Service.SourceType.SourceOLAP:
-                    MDXQuery q = new MDXQuery("Query " + System.Guid.NewGuid().ToString(), QueryText, Connection);
+                    MDXQuery q = new MDXQuery("Query " + System.Guid.NewGuid().ToString(), QueryText, (AdomdConnection)Connection);
                     ActiveQuery = q;
                     QueryCollection.Add(q);
                     break;
                 case Service.SourceType.SourceSQL:
-                    SqlQuery qq = new SqlQuery("Query " + System.Guid.NewGuid().ToString(), QueryText, Connection);
+                    SqlQuery qq = new SqlQuery("Query " + System.Guid.NewGuid().ToString(), QueryText, (SqlConnection)Connection);
                     ActiveQuery = qq;
                     QueryCollection.Add(qq);
                     break;

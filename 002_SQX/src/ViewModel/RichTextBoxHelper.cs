@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using SQX.DataModel;
-using SQX.DataModel.Service;
+using static SQX.DataModel.Service;
 
 
 namespace SQX.ViewModel

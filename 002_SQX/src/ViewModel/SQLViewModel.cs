@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using SQX.DataModel;
-using SQX.DataModel.Service;
+using static SQX.DataModel.Service;
 using System.Data.SqlClient;
 
 namespace SQX.ViewModel
@@ -147,6 +147,12 @@ namespace SQX.ViewModel
 
         public List<SqlServer> Servers { get { return servers; } }
         public string ExceptionMessage { get { return exmessage; } }
+
+        public override void Dispose()
+            {
+            con.Close();
+            base.Dispose();
+            }
 
 
         #endregion

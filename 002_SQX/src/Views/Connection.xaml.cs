@@ -1,7 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using SQX.DataModel.Service;
+using SQX.DataModel;
+using static SQX.DataModel.Service;
 using SQX.ViewModel;
 
 
@@ -16,12 +17,17 @@ namespace SQX.Views
 
         
         // construct
+        /// <summary>
+        /// The XAML title is kept, and the source type's title is appended after a fixed gap of
+        /// spaces.
+        /// </summary>
         public Connection(SourceType ConnectionType)
             {
             InitializeComponent();
             // Each dialog gets its own view model, and the caller reads ActionResult after the
             // window closes.
             DataContext = new ConnectionViewModel(ConnectionType);
+            this.Title += "      " + Service.SourceTypeTitle(ConnectionType);
             }
 
 
