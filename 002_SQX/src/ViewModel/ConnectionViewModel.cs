@@ -138,7 +138,7 @@ namespace SQX.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    connectionStatus = ex.Message;
+                    ConnectionStatus = "Error: " + ex.Message;
                     return null;
                 }
             }

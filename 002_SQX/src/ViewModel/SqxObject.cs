@@ -4,14 +4,15 @@ using Microsoft.AnalysisServices.AdomdClient;
 namespace SQX.ViewModel
 {
     /// <summary>
-    /// Base for cube tree nodes. ObjectName is the caption and is fixed at construction; ObjectCode
-    /// holds the text used in queries.
+    /// Base for the object tree's nodes. ObjectName is the caption and is fixed at construction;
+    /// ObjectCode holds the text used in queries, the name until a node sets its own.
     /// </summary>
     public abstract class SqxObject
     {
         public SqxObject(string Name)
         {
             objectName = Name;
+            code = Name;
         }
 
         private string objectName;
