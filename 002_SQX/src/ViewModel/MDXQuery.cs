@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Threading.Tasks;
 using SQX.DataModel;
 using Microsoft.AnalysisServices.AdomdClient;
@@ -54,8 +55,9 @@ namespace SQX.ViewModel
         }
 
         /// <summary>
-        /// Row headers become leading columns, one per non-All level above each member, followed by
-        /// one column per member of the first column position.
+        /// Row headers become leading columns, laid out from the first row position: one per
+        /// non-All level above each of its members. Then comes one column per column position, named
+        /// by its members' captions. Each row tuple gives one row, filled from the cell set.
         /// </summary>
         private DataTable RunQuery()
         {
@@ -88,48 +90,38 @@ namespace SQX.ViewModel
 
                 foreach (Microsoft.AnalysisServices.AdomdClient.Tuple tu in cell.Axes[1].Set.Tuples)
                 {
+                    // One row per tuple, its members' captions side by side.
+                    row = result.NewRow();
+                    i = 0;
                     foreach (Microsoft.AnalysisServices.AdomdClient.Member m in tu.Members)
                     {
-                        // Each member of a row tuple starts its own row, so a tuple with two
-                        // members yields two rows.
-                        row = result.NewRow();
-
-                        for (rowMem = m, i=0; rowMem.Parent != null; rowMem = rowMem.Parent , i++)
+                        for (rowMem = m; rowMem.Parent != null; rowMem = rowMem.Parent , i++)
                         {
-                            // Captions are written from the member upward, so column 0 holds the
-                            // deepest level.
+                            // Captions are written from the member upward, so each member's first
+                            // column holds its deepest level.
                             row[i] = rowMem.Caption;
                         }
-                        result.Rows.Add(row);
                     }
+                    result.Rows.Add(row);
                 }
             }
 
             //para as colunas
             if (cell.Axes[0].Positions.Count > 0)
             {
-                pos = cell.Axes[0].Positions[0];
-                foreach (Microsoft.AnalysisServices.AdomdClient.Member m in pos.Members)
+                j = result.Columns.Count;
+                foreach (Microsoft.AnalysisServices.AdomdClient.Position p in cell.Axes[0].Positions)
                 {
-                    result.Columns.Add(m.Caption);
+                    result.Columns.Add(string.Join(" ", p.Members.Cast<Microsoft.AnalysisServices.AdomdClient.Member>().Select(m => m.Caption)));
                 }
 
-                i = 0;
-                foreach (Microsoft.AnalysisServices.AdomdClient.Tuple tu in cell.Axes[0].Set.Tuples)
+                for (i = 0; i < result.Rows.Count; i++)
                 {
-                    foreach (Microsoft.AnalysisServices.AdomdClient.Member m in tu.Members)
+                    row = result.Rows[i];
+                    // The cells of row i follow the header columns, one per column position.
+                    for (int c = 0; c < cell.Axes[0].Positions.Count; c++)
                     {
-                        // Column tuples are matched to rows by running index i, which must stay
-                        // below the row count built above.
-                        row = result.Rows[i];
-
-                        for (rowMem = m, j = 0; rowMem.Parent != null; rowMem = rowMem.Parent, j++)
-                        {
-                            // Writes start again at column 0, over the row header captions already
-                            // stored there.
-                            row[j] = rowMem.Caption;
-                        }
-                        i++;
+                        row[j + c] = cell.Cells[c, i].FormattedValue;
                     }
                 }
             }

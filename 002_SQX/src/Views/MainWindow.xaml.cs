@@ -126,7 +126,15 @@ namespace SQX.Views
                     (this.DataContext as MainWindowViewModel).RunQueryTimer(); // Start timer
                     // Awaiting keeps the window responsive; the lines after resume on the UI
                     // thread, where the timer and status are reset.
-                    await (this.queries.DataContext as QueryViewModelBasic).ActiveQuery.RunQueryAsync(); // Break UI thread
+                    try
+                    {
+                        (this.queries.DataContext as QueryViewModelBasic).ActiveQuery.QueryResult = await (this.queries.DataContext as QueryViewModelBasic).ActiveQuery.RunQueryAsync(); // Break UI thread
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed or stopped query faults its task; its message is shown.
+                        MessageBox.Show(ex.Message);
+                    }
                     (this.DataContext as MainWindowViewModel).StopQueryTimer(); // Stop timer
                     (this.DataContext as MainWindowViewModel).ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle; // StatusRing stops
                 }
@@ -151,7 +159,14 @@ namespace SQX.Views
                     mainWindow.ActiveModel.ActiveQuery.Text = Service.GetQueryText(box); // Save query into model                   
                     mainWindow.ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Running; // StatusRing runs
                     mainWindow.RunQueryTimer(); // Start timer
-                    await (this.queries.DataContext as QueryViewModelBasic).ActiveQuery.RunQueryAsync(); // Break UI thread
+                    try
+                    {
+                        (this.queries.DataContext as QueryViewModelBasic).ActiveQuery.QueryResult = await (this.queries.DataContext as QueryViewModelBasic).ActiveQuery.RunQueryAsync(); // Break UI thread
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                    }
                     mainWindow.StopQueryTimer(); // Stop timer
                     mainWindow.ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle; // StatusRing stops
                 }
