@@ -487,7 +487,29 @@ namespace SQX.Views
                     }
                     else if (sqxFile == ".sql")
                     {
-
+                        text = "";
+                        using (StreamReader OpenReader = File.OpenText(openDialog.FileName))
+                        {
+                            text = OpenReader.ReadToEnd();
+                        }
+                        var cb = new Connection(Service.SourceType.SourceSQL);
+                        cb.ShowDialog();
+                        if (mainWindow.ActiveModel != null)
+                            mainWindow.ActiveModel.AddQuery(text, Service.SourceType.SourceSQL, (cb.DataContext as ConnectionViewModel).ConnectionObject);
+                        else
+                        {
+                            mainWindow.ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Running;
+                            SQLViewModel sqlModel = new SQLViewModel((cb.DataContext as ConnectionViewModel).ServerName, (cb.DataContext as ConnectionViewModel).DatabaseName);
+                            await sqlModel.InitializeModelAsync();
+                            if (sqlModel.ExceptionMessage == "")
+                            {
+                                sqlModel.ActiveQuery.Text = text;
+                                mainWindow.ActiveModel = sqlModel;
+                                mainWindow.ModelCollection.Add(sqlModel);
+                            }
+                            if ((this.DataContext as MainWindowViewModel).ThreadStatus == MainWindowViewModel.ActiveThreadStatus.Running)
+                                (this.DataContext as MainWindowViewModel).ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle;
+                        }
                     }
                 }
         }
