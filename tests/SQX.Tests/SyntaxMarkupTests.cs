@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.AnalysisServices.AdomdClient;
 using SQX.DataModel;
 using Xunit;
 
@@ -25,6 +26,17 @@ namespace SQX.Tests
             Assert.IsType<LanguageReserved>(objects.Single(o => o.ObjectName == "SELECT"));
             Assert.IsType<LanguageReserved>(objects.Single(o => o.ObjectName == "AND"));
             Assert.IsType<LanguageFunction>(objects.Single(o => o.ObjectName == "CrossJoin"));
+        }
+
+        [Fact]
+        public void MdxFunctionsFromAServerThatCantBeReadLeaveTheListAsItWas()
+        {
+            var markup = new SyntaxMarkup(Service.SourceType.SourceOLAP);
+            int count = markup.LanguageObjects.Count;
+
+            markup.SetMDXFuncs(new AdomdConnection());
+
+            Assert.Equal(count, markup.LanguageObjects.Count);
         }
     }
 }

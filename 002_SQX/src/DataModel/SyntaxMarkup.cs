@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -64,20 +65,30 @@ namespace SQX.DataModel
 
         /// <summary>
         /// Adds the server's MDX functions (the MDSCHEMA_FUNCTIONS rowset). A connection found
-        /// closed is closed again.
+        /// closed is closed again. When the server can't be read, the list keeps only the
+        /// language's own words, and the model's loading reports the failure.
         /// </summary>
         public void SetMDXFuncs(AdomdConnection con)
         {
             bool wasClosed = con.State != ConnectionState.Open;
-            if (wasClosed)
-                con.Open();
-            DataSet functions = con.GetSchemaDataSet("MDSCHEMA_FUNCTIONS", null);
-            foreach (DataRow row in functions.Tables[0].Rows)
+            try
             {
-                LanguageObjects.Add(new LanguageFunction(row["FUNCTION_NAME"].ToString(), row["DESCRIPTION"].ToString()));
+                if (wasClosed)
+                    con.Open();
+                DataSet functions = con.GetSchemaDataSet("MDSCHEMA_FUNCTIONS", null);
+                foreach (DataRow row in functions.Tables[0].Rows)
+                {
+                    LanguageObjects.Add(new LanguageFunction(row["FUNCTION_NAME"].ToString(), row["DESCRIPTION"].ToString()));
+                }
             }
-            if (wasClosed)
-                con.Close();
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                if (wasClosed && con.State == ConnectionState.Open)
+                    con.Close();
+            }
         }
 
         /// <summary>

@@ -57,7 +57,8 @@ namespace SQX.ViewModel
         /// <summary>
         /// Row headers become leading columns, laid out from the first row position: one per
         /// non-All level above each of its members. Then comes one column per column position, named
-        /// by its members' captions. Each row tuple gives one row, filled from the cell set.
+        /// by its members' captions. Each row tuple gives one row, filled from the cell set. A query
+        /// with columns only gives one row and no header columns.
         /// </summary>
         private DataTable RunQuery()
         {
@@ -73,7 +74,9 @@ namespace SQX.ViewModel
             int j;
 
             //para as linhas
-            if (cell.Axes[1].Positions.Count > 0)
+            if (cell.Axes.Count == 1)
+                result.Rows.Add(result.NewRow());
+            else if (cell.Axes[1].Positions.Count > 0)
             {
                 pos = cell.Axes[1].Positions[0];
                 foreach (Microsoft.AnalysisServices.AdomdClient.Member m in pos.Members)
@@ -118,10 +121,11 @@ namespace SQX.ViewModel
                 for (i = 0; i < result.Rows.Count; i++)
                 {
                     row = result.Rows[i];
-                    // The cells of row i follow the header columns, one per column position.
+                    // The cells of row i follow the header columns, one per column position; the
+                    // cell ordinal counts along the columns first.
                     for (int c = 0; c < cell.Axes[0].Positions.Count; c++)
                     {
-                        row[j + c] = cell.Cells[c, i].FormattedValue;
+                        row[j + c] = cell.Cells[c + i * cell.Axes[0].Positions.Count].FormattedValue;
                     }
                 }
             }
