@@ -42,9 +42,9 @@ namespace SQX.DataModel
             this.olapServer.Name = ServerName;
             this.olapDB.Name = Catalog;
             this.olapCube.Name = this.cubeName;
-            // The ADOMD connection string is taken from the AMO server object, so the server name
-            // must be set first.
-            this.olapConnection.ConnectionString = this.olapServer.ConnectionString;
+            // The ADOMD connection string is built from the names, since the AMO server object has
+            // none until it connects.
+            this.olapConnection.ConnectionString = String.Format("Data Source={0};Initial Catalog={1};Integrated Security=SSPI;Persist Security Info=True;", ServerName, Catalog);
             this.olapConnection.Open();
         }
     }

@@ -85,6 +85,9 @@ namespace SQX.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    // A connection left open by a failed read would make every later Open fail.
+                    if (con != null && con.State == ConnectionState.Open) con.Close();
+                    if (sqlcon != null && sqlcon.State == ConnectionState.Open) sqlcon.Close();
                     ConnectionStatus = "Error: " + ex.Message;
                     return null;
                 }
@@ -138,6 +141,7 @@ namespace SQX.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    if (con.State == ConnectionState.Open) con.Close();
                     ConnectionStatus = "Error: " + ex.Message;
                     return null;
                 }

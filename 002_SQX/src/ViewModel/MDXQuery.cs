@@ -55,10 +55,11 @@ namespace SQX.ViewModel
         }
 
         /// <summary>
-        /// Row headers become leading columns, laid out from the first row position: one per
-        /// non-All level above each of its members. Then comes one column per column position, named
-        /// by its members' captions. Each row tuple gives one row, filled from the cell set. A query
-        /// with columns only gives one row and no header columns.
+        /// Row headers become leading columns, laid out from every row position: one per non-All
+        /// level that its members and their ancestors stand on, named by the level's caption. Then
+        /// comes one column per column position, named by its members' captions. Each row tuple
+        /// gives one row, filled from the cell set. A query with columns only gives one row and no
+        /// header columns.
         /// </summary>
         private DataTable RunQuery()
         {
@@ -66,7 +67,6 @@ namespace SQX.ViewModel
             com = new Microsoft.AnalysisServices.AdomdClient.AdomdCommand(this.Text, this.connection);
             Microsoft.AnalysisServices.AdomdClient.CellSet cell = com.ExecuteCellSet();
 
-            Microsoft.AnalysisServices.AdomdClient.Position pos;
             Microsoft.AnalysisServices.AdomdClient.Member mem;
             DataRow row;
             Microsoft.AnalysisServices.AdomdClient.Member rowMem;
@@ -78,15 +78,16 @@ namespace SQX.ViewModel
                 result.Rows.Add(result.NewRow());
             else if (cell.Axes[1].Positions.Count > 0)
             {
-                pos = cell.Axes[1].Positions[0];
-                foreach (Microsoft.AnalysisServices.AdomdClient.Member m in pos.Members)
+                foreach (Microsoft.AnalysisServices.AdomdClient.Position p in cell.Axes[1].Positions)
+                foreach (Microsoft.AnalysisServices.AdomdClient.Member m in p.Members)
                 {
                     // Walking up through Parent adds one column per ancestor level, so a member
                     // two levels below the root adds two columns.
                     for (mem = m; mem.Parent != null; mem = mem.Parent)
                     {
-                        // The "(All)" level is skipped, so it gets no column.
-                        if(mem.ParentLevel.Caption!="(All)")
+                        // The "(All)" level is skipped, so it gets no column; a level met before has
+                        // its column already.
+                        if(mem.ParentLevel.Caption!="(All)" && !result.Columns.Contains(mem.ParentLevel.Caption))
                         result.Columns.Add(mem.ParentLevel.Caption);
                     }
                 }
@@ -95,14 +96,14 @@ namespace SQX.ViewModel
                 {
                     // One row per tuple, its members' captions side by side.
                     row = result.NewRow();
-                    i = 0;
                     foreach (Microsoft.AnalysisServices.AdomdClient.Member m in tu.Members)
                     {
-                        for (rowMem = m; rowMem.Parent != null; rowMem = rowMem.Parent , i++)
+                        for (rowMem = m; rowMem.Parent != null; rowMem = rowMem.Parent)
                         {
-                            // Captions are written from the member upward, so each member's first
-                            // column holds its deepest level.
-                            row[i] = rowMem.Caption;
+                            // Each caption goes to the column of its member's level, so members
+                            // of any depth line up.
+                            if(rowMem.ParentLevel.Caption!="(All)")
+                            row[rowMem.ParentLevel.Caption] = rowMem.Caption;
                         }
                     }
                     result.Rows.Add(row);

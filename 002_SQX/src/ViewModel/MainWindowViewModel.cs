@@ -219,7 +219,8 @@ namespace SQX.ViewModel
                 sfd.Title = "Save query...";
                 sfd.ShowDialog();
                 string fname = sfd.FileName;
-                // An empty file name means the dialog was cancelled, so nothing is written.
+                // An empty file name means the dialog was cancelled, so nothing is written and the
+                // query stays unsaved.
                 if (sfd.CheckPathExists && fname != "")
                 {
                     System.IO.StreamWriter sw = System.IO.File.CreateText(fname);
@@ -229,6 +230,7 @@ namespace SQX.ViewModel
                     }
                     ActiveModel.ActiveQuery.Header = sfd.FileName;
                 }
+                else return;
             }
             ActiveModel.ActiveQuery.IsSaved = true;
         }

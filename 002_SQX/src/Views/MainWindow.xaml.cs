@@ -95,7 +95,7 @@ namespace SQX.Views
         }
         /// <summary>
         /// On a tab switch with more than one tab, the editor text is written back to the query
-        /// being left and replaced with the new active query's text.
+        /// being left, if any, and replaced with the new active query's text.
         /// </summary>
         private void queries_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
@@ -105,7 +105,8 @@ namespace SQX.Views
                 box.SelectAll();
                 if (e.AddedItems.Count > 0)
                 {
-                    ((e.RemovedItems[0] as Query).Text) = box.Selection.Text;
+                    if (e.RemovedItems.Count > 0)
+                        ((e.RemovedItems[0] as Query).Text) = box.Selection.Text;
                     box.Selection.Text = (this.queries.DataContext as QueryViewModelBasic).ActiveQuery.Text;
                 }
             }
@@ -466,6 +467,8 @@ namespace SQX.Views
                         }
                         var cb = new Connection(Service.SourceType.SourceOLAP);
                         cb.ShowDialog();
+                        if (!(cb.DataContext as ConnectionViewModel).ActionResult)
+                            return;
                         // With a model active, the file becomes a new query in it using the
                         // dialog's connection; otherwise the file text is passed to a new cube
                         // model.
@@ -494,6 +497,8 @@ namespace SQX.Views
                         }
                         var cb = new Connection(Service.SourceType.SourceSQL);
                         cb.ShowDialog();
+                        if (!(cb.DataContext as ConnectionViewModel).ActionResult)
+                            return;
                         if (mainWindow.ActiveModel != null)
                             mainWindow.ActiveModel.AddQuery(text, Service.SourceType.SourceSQL, (cb.DataContext as ConnectionViewModel).ConnectionObject);
                         else
@@ -622,7 +627,7 @@ namespace SQX.Views
 
         /// <summary>
         /// Closes the active query. If others remain, the first becomes active; if none remain, the
-        /// model is disposed and ActiveModel cleared.
+        /// model is disposed, dropped from the model list and ActiveModel cleared.
         /// </summary>
         private void queryCloser_Click(object sender, RoutedEventArgs e)
         {
@@ -634,6 +639,7 @@ namespace SQX.Views
             else
             {
                 (DataContext as MainWindowViewModel).ActiveModel.Dispose();
+                (DataContext as MainWindowViewModel).ModelCollection.Remove((DataContext as MainWindowViewModel).ActiveModel);
                 (DataContext as MainWindowViewModel).ActiveModel = null;
             }
         }
