@@ -24,10 +24,10 @@ namespace SQX.DataModel
         /// </summary>
         public DataTable QueryResult(String QueryText, IConnectionObject Connection)
         {
-            Microsoft.AnalysisServices.AdomdClient.AdomdCommand commad = new Microsoft.AnalysisServices.AdomdClient.AdomdCommand(QueryText, olapConnection);
+            Microsoft.AnalysisServices.AdomdClient.AdomdCommand command = new Microsoft.AnalysisServices.AdomdClient.AdomdCommand(QueryText, olapConnection);
             System.Data.DataTable result = new DataTable();
             // DataTable.Load reads the whole result set into memory before the table is returned.
-            result.Load(commad.ExecuteReader());
+            result.Load(command.ExecuteReader());
             return result;
         }
 

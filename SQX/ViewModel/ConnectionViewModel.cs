@@ -285,8 +285,8 @@ namespace SQX.ViewModel
                         return con;
                     // Each read opens a new connection, which the caller then owns and must close.
                     case Service.SourceType.SourceSQL:
-                        string borStr = "Data Source={0};Initial Catalog={1};Integrated Security=SSPI;Persist Security Info=True;";
-                        SqlConnection result = new SqlConnection(String.Format(borStr, ServerName, DatabaseName));
+                        string databaseConnectionString = "Data Source={0};Initial Catalog={1};Integrated Security=SSPI;Persist Security Info=True;";
+                        SqlConnection result = new SqlConnection(String.Format(databaseConnectionString, ServerName, DatabaseName));
                         result.Open();
                         return result;
                     default:

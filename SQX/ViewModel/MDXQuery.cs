@@ -10,7 +10,7 @@ namespace SQX.ViewModel
     public class MDXQuery:Query
     {
         private AdomdConnection connection;
-        private AdomdCommand com;
+        private AdomdCommand command;
 
         public MDXQuery(String Header, String Text, AdomdConnection Connection)
             :base(Header, Text)
@@ -50,8 +50,8 @@ namespace SQX.ViewModel
 
         public override void StopQuery()
         {
-            if (com != null)
-                com.Cancel();
+            if (command != null)
+                command.Cancel();
         }
 
         /// <summary>
@@ -64,8 +64,8 @@ namespace SQX.ViewModel
         private DataTable RunQuery()
         {
             DataTable result = new DataTable();
-            com = new Microsoft.AnalysisServices.AdomdClient.AdomdCommand(this.Text, this.connection);
-            Microsoft.AnalysisServices.AdomdClient.CellSet cell = com.ExecuteCellSet();
+            command = new Microsoft.AnalysisServices.AdomdClient.AdomdCommand(this.Text, this.connection);
+            Microsoft.AnalysisServices.AdomdClient.CellSet cell = command.ExecuteCellSet();
 
             Microsoft.AnalysisServices.AdomdClient.Member mem;
             DataRow row;

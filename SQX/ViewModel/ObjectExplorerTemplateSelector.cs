@@ -23,8 +23,8 @@ namespace SQX.ViewModel
          
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
             {
-            string ret = item.GetType().Name;
-            switch (ret)
+            string typeName = item.GetType().Name;
+            switch (typeName)
                 {
                 case "AdomdServer":
                     return serverTemplate;

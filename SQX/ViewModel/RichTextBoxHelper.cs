@@ -60,11 +60,11 @@ namespace SQX.ViewModel
                 {
                 // The bound data item must be a Query; any other item makes the "as" cast return
                 // null.
-                Query box = richbox.GetBindingExpression(RichTextBoxHelper.DocumentTextProperty).DataItem as Query;
+                Query query = richbox.GetBindingExpression(RichTextBoxHelper.DocumentTextProperty).DataItem as Query;
 
-                string txt = box.Text;
+                string txt = query.Text;
                 if(!(txt.Length < 1))
-                    box.Text = txt.Substring(0, txt.Length - 1);
+                    query.Text = txt.Substring(0, txt.Length - 1);
                 }
             }
 

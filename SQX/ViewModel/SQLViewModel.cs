@@ -55,12 +55,12 @@ namespace SQX.ViewModel
         /// </summary>
         public Task InitializeModelAsync()
             {
-            Task t = new Task(InitalizeModel);
+            Task t = new Task(InitializeModel);
             t.Start();
             return t;
             }
 
-        private void InitalizeModel()
+        private void InitializeModel()
             {
             try {
             // Everything below needs an open connection, so a failed Open leaves Servers empty and

@@ -453,12 +453,12 @@ namespace SQX.Views
             if (openDialog.FileName != "")
                 if (openDialog.CheckFileExists == true)
                 {
-                    string sqxFile;
+                    string extension;
                     string text;
                     // The extension is taken from the last '.' inclusive; "report.mdx" gives
                     // ".mdx".
-                    sqxFile = openDialog.FileName.Substring(openDialog.FileName.LastIndexOf('.'), openDialog.FileName.Length - openDialog.FileName.LastIndexOf('.'));
-                    if (sqxFile == ".mdx")
+                    extension = openDialog.FileName.Substring(openDialog.FileName.LastIndexOf('.'), openDialog.FileName.Length - openDialog.FileName.LastIndexOf('.'));
+                    if (extension == ".mdx")
                     {
                         text = "";
                         using (StreamReader OpenReader = File.OpenText(openDialog.FileName))
@@ -488,7 +488,7 @@ namespace SQX.Views
                                 (this.DataContext as MainWindowViewModel).ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle;
                         }
                     }
-                    else if (sqxFile == ".sql")
+                    else if (extension == ".sql")
                     {
                         text = "";
                         using (StreamReader OpenReader = File.OpenText(openDialog.FileName))
