@@ -85,8 +85,7 @@ namespace SQX.ViewModel
         public void RunQueryTimer()
         {
             operationStart = DateTime.Now;
-            TimerCallback tc = new TimerCallback(InvokeTimePassed);
-            queryTimer = new Timer(tc, null, 0, 100);
+            queryTimer = new Timer(InvokeTimePassed, null, 0, 100);
         }
 
         /// <summary>
@@ -206,8 +205,7 @@ namespace SQX.ViewModel
             string filename = ActiveModel.ActiveQuery.Header;
             if (System.IO.File.Exists(filename))
             {
-                System.IO.StreamWriter sw = System.IO.File.CreateText(filename);
-                using (sw)
+                using (System.IO.StreamWriter sw = System.IO.File.CreateText(filename))
                 {
                     sw.Write(ActiveModel.ActiveQuery.Text);
                 }
@@ -223,8 +221,7 @@ namespace SQX.ViewModel
                 // query stays unsaved.
                 if (sfd.CheckPathExists && fname != "")
                 {
-                    System.IO.StreamWriter sw = System.IO.File.CreateText(fname);
-                    using (sw)
+                    using (System.IO.StreamWriter sw = System.IO.File.CreateText(fname))
                     {
                         sw.Write(ActiveModel.ActiveQuery.Text);
                     }
@@ -242,13 +239,12 @@ namespace SQX.ViewModel
         /// </summary>
         public QueryViewModelBasic FindModel (string ModelTypeName)
         {
-            QueryViewModelBasic result = ModelCollection.ToList().Find(
+            return ModelCollection.ToList().Find(
                 delegate (QueryViewModelBasic model)
                 {
                     return model.GetType().Name == ModelTypeName;
                 }
             );
-            return result;
         }
 
         public TextRange CurrentRange { get; set; }

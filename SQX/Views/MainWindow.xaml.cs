@@ -42,7 +42,6 @@ namespace SQX.Views
             var mainWindow = DataContext as MainWindowViewModel;
             var cb = new Connection(Service.SourceType.SourceOLAP);
             cb.ShowDialog();
-            mainWindow = this.DataContext as MainWindowViewModel;
             // The dialog must report success and give non-empty server and database names; the
             // non-short-circuit & evaluates all three operands.
             if ((cb.DataContext as ConnectionViewModel).ActionResult & ((cb.DataContext as ConnectionViewModel).ServerName != "") & ((cb.DataContext as ConnectionViewModel).DatabaseName != ""))
@@ -63,8 +62,8 @@ namespace SQX.Views
                     }
                     // Resets only if still Running, so a status set elsewhere during the await is
                     // left untouched.
-                    if ((this.DataContext as MainWindowViewModel).ThreadStatus == MainWindowViewModel.ActiveThreadStatus.Running)
-                        (this.DataContext as MainWindowViewModel).ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle;
+                    if (mainWindow.ThreadStatus == MainWindowViewModel.ActiveThreadStatus.Running)
+                        mainWindow.ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle;
                 }
                 else
                 {    // Change query type without new connection
@@ -122,9 +121,9 @@ namespace SQX.Views
             if (this.queries.DataContext != null)
                 if((this.queries.DataContext as QueryViewModelBasic).ActiveQuery != null)
                 {
-                    mainWindow.ActiveModel.ActiveQuery.Text = Service.GetQueryText((box as RichTextBox)); // Save query into model
-                    (this.DataContext as MainWindowViewModel).ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Running; // StatusRing runs
-                    (this.DataContext as MainWindowViewModel).RunQueryTimer(); // Start timer
+                    mainWindow.ActiveModel.ActiveQuery.Text = Service.GetQueryText(box); // Save query into model
+                    mainWindow.ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Running; // StatusRing runs
+                    mainWindow.RunQueryTimer(); // Start timer
                     // Awaiting keeps the window responsive; the lines after resume on the UI
                     // thread, where the timer and status are reset.
                     try
@@ -136,8 +135,8 @@ namespace SQX.Views
                         // A failed or stopped query faults its task; its message is shown.
                         MessageBox.Show(ex.Message);
                     }
-                    (this.DataContext as MainWindowViewModel).StopQueryTimer(); // Stop timer
-                    (this.DataContext as MainWindowViewModel).ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle; // StatusRing stops
+                    mainWindow.StopQueryTimer(); // Stop timer
+                    mainWindow.ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle; // StatusRing stops
                 }
         }
         /// <summary>
@@ -199,7 +198,6 @@ namespace SQX.Views
                         // The hint filter reads CurrentRange, so it must be set before the popup
                         // shows and its list is filtered.
                         mainWindow.CurrentRange = currentTextRange;
-                        var text = currentTextRange.Text;
 
                         if (!popup.IsOpen)
                             await box.Dispatcher.BeginInvoke(DispatcherPriority.Send, showpopup);
@@ -252,7 +250,6 @@ namespace SQX.Views
             var mainWindow = DataContext as MainWindowViewModel;
             var cb = new Connection(Service.SourceType.SourceSQL);
             cb.ShowDialog();
-            mainWindow = this.DataContext as MainWindowViewModel;
             if ((cb.DataContext as ConnectionViewModel).ActionResult & ((cb.DataContext as ConnectionViewModel).ServerName != "") & ((cb.DataContext as ConnectionViewModel).DatabaseName != ""))
             {
                 if ((mainWindow.ActiveModel == null) | (mainWindow.FindModel("SQLViewModel") == null))
@@ -484,8 +481,8 @@ namespace SQX.Views
                                 mainWindow.ActiveModel = cubeModel;
                                 mainWindow.ModelCollection.Add(cubeModel);
                             }
-                            if ((this.DataContext as MainWindowViewModel).ThreadStatus == MainWindowViewModel.ActiveThreadStatus.Running)
-                                (this.DataContext as MainWindowViewModel).ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle;
+                            if (mainWindow.ThreadStatus == MainWindowViewModel.ActiveThreadStatus.Running)
+                                mainWindow.ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle;
                         }
                     }
                     else if (extension == ".sql")
@@ -512,8 +509,8 @@ namespace SQX.Views
                                 mainWindow.ActiveModel = sqlModel;
                                 mainWindow.ModelCollection.Add(sqlModel);
                             }
-                            if ((this.DataContext as MainWindowViewModel).ThreadStatus == MainWindowViewModel.ActiveThreadStatus.Running)
-                                (this.DataContext as MainWindowViewModel).ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle;
+                            if (mainWindow.ThreadStatus == MainWindowViewModel.ActiveThreadStatus.Running)
+                                mainWindow.ThreadStatus = MainWindowViewModel.ActiveThreadStatus.Idle;
                         }
                     }
                 }
